@@ -1,0 +1,5 @@
+public class ExcelData
+{
+    public int StartLevel;
+    public int RingsCount;
+}

@@ -1,0 +1,14 @@
+public class MusicSwitcher : BaseSwitcher
+{
+	protected override bool Value
+	{
+		get
+		{
+			return GameManager.Instance.MusicEnabled;
+		}
+		set
+		{
+			GameManager.Instance.MusicEnabled = value;
+		}
+	}
+}

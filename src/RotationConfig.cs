@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "RotationConfig", menuName = "RotationConfig")]
+public class RotationConfig : ScriptableObject
+{
+    public List<AutoEffectConfig> Rotations;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "SectionsConfig", menuName = "SectionsConfig")]
+public class SectionsConfig : ScriptableObject
+{
+    public int PercentsOfCompleted;
+}
