@@ -128,7 +128,7 @@ public class AutoLevelSet
             {
                 return list[1];
             }
-            else if (randForFirst <= m_levelConfig.SegmentsPercents[2].Percent[1] / 100f)
+            else if (randForFirst <= m_levelConfig.SegmentsPercents[2].Percent[2] / 100f)
             {
                 return list[2];
             }
