@@ -111,10 +111,7 @@ namespace UnityEngine
             s_frame = 0;
         }
 
-        private static List<MonoBehaviour> Live()
-        {
-            return s_behaviours.Where(b => !b.m_destroyed && b.gameObject.activeInHierarchy).ToList();
-        }
+        private static List<MonoBehaviour> Live() => s_behaviours.Where(b => !b.m_destroyed && b.gameObject.activeInHierarchy).ToList();
 
         private static void RunCoroutines(bool endOfFrame)
         {
@@ -282,10 +279,7 @@ namespace UnityEngine
 
         public static int touchCount => 0;
 
-        public static bool GetMouseButtonDown(int button)
-        {
-            return button == 0 && s_mouseDown;
-        }
+        public static bool GetMouseButtonDown(int button) => button == 0 && s_mouseDown;
 
         public static Touch GetTouch(int index)
         {
@@ -424,19 +418,7 @@ namespace UnityEngine
             {
                 var itemType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
                 var items = json.EnumerateArray().Select(item => Read(item, itemType)).ToList();
-                var list = type.IsArray ? Array.CreateInstance(itemType, items.Count) : (IList)Activator.CreateInstance(type);
-                for (int i = 0; i < items.Count; i++)
-                {
-                    if (type.IsArray)
-                    {
-                        list[i] = items[i];
-                    }
-                    else
-                    {
-                        list.Add(items[i]);
-                    }
-                }
-                return list;
+                return type.IsArray ? Serialization.ToArray(items, itemType) : Serialization.ToList(items, type);
             }
             var result = Activator.CreateInstance(type);
             foreach (var property in json.EnumerateObject())

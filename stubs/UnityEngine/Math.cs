@@ -115,10 +115,7 @@ namespace UnityEngine
         }
 
         // Z first, then X, then Y, as Unity applies Euler angles.
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return AngleAxis(y, Vector3.up) * AngleAxis(x, new Vector3(1, 0, 0)) * AngleAxis(z, Vector3.forward);
-        }
+        public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, new Vector3(1, 0, 0)) * AngleAxis(z, Vector3.forward);
 
         public static Quaternion LookRotation(Vector3 forward)
         {
@@ -144,10 +141,7 @@ namespace UnityEngine
             return v + t * q.w + Cross(u, t);
         }
 
-        private static Vector3 Cross(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-        }
+        private static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     }
 
     public struct Color
@@ -217,10 +211,7 @@ namespace UnityEngine
 
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
 
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            return Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
-        }
+        public static float MoveTowards(float current, float target, float maxDelta) => Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
     }
 
     public static class Random
@@ -235,14 +226,8 @@ namespace UnityEngine
         public static float value => (float)s_random.NextDouble();
 
         // The int form excludes max, the float form includes it.
-        public static int Range(int min, int max)
-        {
-            return min < max ? min + s_random.Next(max - min) : min > max ? max + 1 + s_random.Next(min - max) : min;
-        }
+        public static int Range(int min, int max) => min < max ? min + s_random.Next(max - min) : min > max ? max + 1 + s_random.Next(min - max) : min;
 
-        public static float Range(float min, float max)
-        {
-            return min + (float)s_random.NextDouble() * (max - min);
-        }
+        public static float Range(float min, float max) => min + (float)s_random.NextDouble() * (max - min);
     }
 }

@@ -7,49 +7,28 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        [SerializeField] private bool m_isTrigger;
-
-        public bool isTrigger
-        {
-            get { return m_isTrigger; }
-            set { m_isTrigger = value; }
-        }
+        [field: SerializeField] public bool isTrigger { get; set; }
 
         internal virtual Vector3 WorldCenter => transform.position;
 
         internal virtual float WorldRadius => 0f;
 
-        internal bool Touches(Collider other)
-        {
-            return Vector3.Distance(WorldCenter, other.WorldCenter) <= WorldRadius + other.WorldRadius + 1e-4f;
-        }
+        internal bool Touches(Collider other) => Vector3.Distance(WorldCenter, other.WorldCenter) <= WorldRadius + other.WorldRadius + 1e-4f;
     }
 
     public class SphereCollider : Collider
     {
-        [SerializeField] private Vector3 m_center;
-        [SerializeField] private float m_radius = 0.5f;
+        [field: SerializeField] public Vector3 center { get; set; }
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
 
-        public Vector3 center
-        {
-            get { return m_center; }
-            set { m_center = value; }
-        }
-
-        public float radius
-        {
-            get { return m_radius; }
-            set { m_radius = value; }
-        }
-
-        internal override Vector3 WorldCenter => transform.TransformPoint(m_center);
+        internal override Vector3 WorldCenter => transform.TransformPoint(center);
 
         internal override float WorldRadius
         {
             get
             {
                 var scale = transform.lossyScale;
-                return m_radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
+                return radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
             }
         }
     }

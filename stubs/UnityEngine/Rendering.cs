@@ -11,11 +11,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 
         public Texture mainTexture { get; set; }
 
@@ -24,10 +20,7 @@ namespace UnityEngine
             m_colors[propertyName] = value;
         }
 
-        public Color GetColor(string propertyName)
-        {
-            return m_colors.TryGetValue(propertyName, out var value) ? value : Color.white;
-        }
+        public Color GetColor(string propertyName) => m_colors.TryGetValue(propertyName, out var value) ? value : Color.white;
     }
 
     public class Mesh : Object
@@ -62,10 +55,7 @@ namespace UnityEngine
             m_pixels = (Color[])colors.Clone();
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])m_pixels.Clone();
-        }
+        public Color[] GetPixels() => (Color[])m_pixels.Clone();
 
         public void Apply()
         {
@@ -74,46 +64,18 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        [SerializeField] private Mesh m_sharedMesh;
-
-        public Mesh sharedMesh
-        {
-            get { return m_sharedMesh; }
-            set { m_sharedMesh = value; }
-        }
+        [field: SerializeField] public Mesh sharedMesh { get; set; }
     }
 
     public class Renderer : Component
     {
-        [SerializeField] private bool m_enabled = true;
-        [SerializeField] private Material m_material;
-        [SerializeField] private Bounds m_localBounds;
+        [field: SerializeField] public bool enabled { get; set; } = true;
+        [field: SerializeField] public Material material { get; set; }
+        [field: SerializeField] public Bounds localBounds { get; set; }
 
-        public bool enabled
-        {
-            get { return m_enabled; }
-            set { m_enabled = value; }
-        }
+        public Material sharedMaterial { get => material; set => material = value; }
 
-        public Material material
-        {
-            get { return m_material; }
-            set { m_material = value; }
-        }
-
-        public Material sharedMaterial
-        {
-            get { return m_material; }
-            set { m_material = value; }
-        }
-
-        public Bounds localBounds
-        {
-            get { return m_localBounds; }
-            set { m_localBounds = value; }
-        }
-
-        public Bounds bounds => new Bounds(transform.TransformPoint(m_localBounds.center), m_localBounds.size);
+        public Bounds bounds => new Bounds(transform.TransformPoint(localBounds.center), localBounds.size);
     }
 
     public class MeshRenderer : Renderer
@@ -126,14 +88,8 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        [SerializeField] private Gradient m_colorGradient = new Gradient();
+        [field: SerializeField] public Gradient colorGradient { get; set; } = new Gradient();
         [SerializeField] private Vector3[] m_positions = new Vector3[2];
-
-        public Gradient colorGradient
-        {
-            get { return m_colorGradient; }
-            set { m_colorGradient = value; }
-        }
 
         public void SetPosition(int index, Vector3 position)
         {
@@ -249,15 +205,9 @@ namespace UnityEngine
 
     public class Animation : Component
     {
-        [SerializeField] private AnimationClip m_clip;
+        [field: SerializeField] public AnimationClip clip { get; set; }
         private readonly Dictionary<string, AnimationClip> m_clips = new Dictionary<string, AnimationClip>();
         private string m_playing;
-
-        public AnimationClip clip
-        {
-            get { return m_clip; }
-            set { m_clip = value; }
-        }
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -270,10 +220,7 @@ namespace UnityEngine
             m_playing = animation;
         }
 
-        public bool IsPlaying(string animation)
-        {
-            return m_playing == animation;
-        }
+        public bool IsPlaying(string animation) => m_playing == animation;
 
         public void Stop()
         {
@@ -307,29 +254,13 @@ namespace UnityEngine
                 m_system = system;
             }
 
-            public MinMaxGradient startColor
-            {
-                get { return m_system.m_startColor; }
-                set { m_system.m_startColor = value; }
-            }
+            public MinMaxGradient startColor { get => m_system.m_startColor; set => m_system.m_startColor = value; }
 
-            public MinMaxCurve startSizeX
-            {
-                get { return m_system.m_startSizeX; }
-                set { m_system.m_startSizeX = value; }
-            }
+            public MinMaxCurve startSizeX { get => m_system.m_startSizeX; set => m_system.m_startSizeX = value; }
 
-            public MinMaxCurve startSizeY
-            {
-                get { return m_system.m_startSizeY; }
-                set { m_system.m_startSizeY = value; }
-            }
+            public MinMaxCurve startSizeY { get => m_system.m_startSizeY; set => m_system.m_startSizeY = value; }
 
-            public MinMaxCurve startSizeZ
-            {
-                get { return m_system.m_startSizeZ; }
-                set { m_system.m_startSizeZ = value; }
-            }
+            public MinMaxCurve startSizeZ { get => m_system.m_startSizeZ; set => m_system.m_startSizeZ = value; }
         }
 
         public struct ShapeModule
@@ -341,17 +272,9 @@ namespace UnityEngine
                 m_system = system;
             }
 
-            public Mesh mesh
-            {
-                get { return m_system.m_shapeMesh; }
-                set { m_system.m_shapeMesh = value; }
-            }
+            public Mesh mesh { get => m_system.m_shapeMesh; set => m_system.m_shapeMesh = value; }
 
-            public Vector3 scale
-            {
-                get { return m_system.m_shapeScale; }
-                set { m_system.m_shapeScale = value; }
-            }
+            public Vector3 scale { get => m_system.m_shapeScale; set => m_system.m_shapeScale = value; }
         }
 
         public struct EmissionModule

@@ -6,35 +6,17 @@ namespace UnityEngine.UI
 {
     public class Graphic : Component
     {
-        [SerializeField] private Color m_color = Color.white;
-
-        public Color color
-        {
-            get { return m_color; }
-            set { m_color = value; }
-        }
+        [field: SerializeField] public Color color { get; set; } = Color.white;
     }
 
     public class Image : Graphic
     {
-        [SerializeField] private float m_fillAmount = 1f;
-
-        public float fillAmount
-        {
-            get { return m_fillAmount; }
-            set { m_fillAmount = value; }
-        }
+        [field: SerializeField] public float fillAmount { get; set; } = 1f;
     }
 
     public class Text : Graphic
     {
-        [SerializeField] private string m_text = string.Empty;
-
-        public string text
-        {
-            get { return m_text; }
-            set { m_text = value; }
-        }
+        [field: SerializeField] public string text { get; set; } = string.Empty;
     }
 
     public class Button : Component
@@ -43,24 +25,12 @@ namespace UnityEngine.UI
 
     public class Slider : Component
     {
-        [SerializeField] private bool m_interactable = true;
-
-        public bool interactable
-        {
-            get { return m_interactable; }
-            set { m_interactable = value; }
-        }
+        [field: SerializeField] public bool interactable { get; set; } = true;
     }
 
     public class HorizontalOrVerticalLayoutGroup : Component
     {
-        [SerializeField] private float m_spacing;
-
-        public float spacing
-        {
-            get { return m_spacing; }
-            set { m_spacing = value; }
-        }
+        [field: SerializeField] public float spacing { get; set; }
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -72,24 +42,12 @@ namespace UnityEngine
 {
     public class RectTransform : Component
     {
-        [SerializeField] private Vector2 m_sizeDelta;
-
-        public Vector2 sizeDelta
-        {
-            get { return m_sizeDelta; }
-            set { m_sizeDelta = value; }
-        }
+        [field: SerializeField] public Vector2 sizeDelta { get; set; }
     }
 
     public class CanvasGroup : Component
     {
-        [SerializeField] private float m_alpha = 1f;
-
-        public float alpha
-        {
-            get { return m_alpha; }
-            set { m_alpha = value; }
-        }
+        [field: SerializeField] public float alpha { get; set; } = 1f;
     }
 }
 
@@ -106,14 +64,8 @@ namespace UnityEngine.EventSystems
             current = this;
         }
 
-        public bool IsPointerOverGameObject()
-        {
-            return s_pointerOverUi;
-        }
+        public bool IsPointerOverGameObject() => s_pointerOverUi;
 
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return s_pointerOverUi;
-        }
+        public bool IsPointerOverGameObject(int pointerId) => s_pointerOverUi;
     }
 }
