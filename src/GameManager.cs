@@ -923,7 +923,7 @@ public class GameManager : MonoBehaviour
     private void PlayWaveEffect()
     {
         m_allTimeDelay = 0.2f;
-        for (var i = 0; i < m_rings.Length; i++)
+        for (var i = 0; i < m_putDown.SolidRingsTemp.Length; i++)
         {
             if (m_rings[i].gameObject.activeSelf)
             {
@@ -952,7 +952,7 @@ public class GameManager : MonoBehaviour
     {
         m_allTimeDelay = m_allTimeDelay / 2;
         var levelDelay = 0.05f;
-        for (var i = 0; i < m_rings.Length; i++)
+        for (var i = 0; i < m_putDown.SolidRingsTemp.Length; i++)
         {
             if (m_rings[i].gameObject.activeSelf)
             {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,12 +12,13 @@ public sealed class Play
 {
     private readonly StringWriter m_log = new StringWriter();
 
-    public Play(int seed = 1, string progress = "Rectangles", string winEffect = "OldEffect", bool keepPrefs = false)
+    public Play(int seed = 1, int level = 0, string progress = "Rectangles", string winEffect = "OldEffect", bool keepPrefs = false)
     {
         Engine.Reset();
         if (!keepPrefs)
         {
             PlayerPrefs.DeleteAll();
+            GameStatistics.Level = level;
         }
         GameStatistics.Score = 0;
         AdsController.Instance.AdsLoaded = false;
@@ -29,6 +32,15 @@ public sealed class Play
 
     public GameManager Game => Scene.Game;
 
+    public UiState State => Scene.Ui.State;
+
+    public string Screen => Scene.Screen();
+
+    // The active ring's groups, as the screen shows them.
+    public string Groups => Screen.Split('\n').First(l => l.StartsWith("ring ")).Split(": ")[1].Trim();
+
+    public T Field<T>(object target, string name) => (T)Scene.Get(target, name);
+
     // Runs the commands and returns the screen after the last.
     public string Do(params string[] commands)
     {
@@ -36,7 +48,17 @@ public sealed class Play
         {
             Scene.Command(command);
         }
-        return Scene.Screen();
+        return Screen;
+    }
+
+    // Repeats the command until done says so; fails after max times.
+    public void Until(Func<bool> done, string command = "tap", int max = 40)
+    {
+        for (int i = 0; !done(); i++)
+        {
+            Assert.True(i < max, "not reached after " + max + " of " + command + ":\n" + Screen);
+            Do(command);
+        }
     }
 
     // The log since the last call.
@@ -46,4 +68,6 @@ public sealed class Play
         m_log.GetStringBuilder().Clear();
         return text;
     }
+
+    public static List<Segment> Segments(RingInstance ring) => (List<Segment>)Scene.Get(ring, "m_segments");
 }
