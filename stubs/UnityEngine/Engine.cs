@@ -364,6 +364,15 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
 
+        // The next Load of its path reads the file again.
+        public static void UnloadAsset(Object asset)
+        {
+            foreach (var path in s_loaded.Where(p => p.Value == asset).Select(p => p.Key).ToList())
+            {
+                s_loaded.Remove(path);
+            }
+        }
+
         public static T Load<T>(string path) where T : Object
         {
             if (!s_loaded.TryGetValue(path, out var asset))
