@@ -79,14 +79,11 @@ namespace UnityEngine
             EventSystems.EventSystem.s_pointerOverUi = false;
         }
 
-        public static void SendToAll(string message, params object[] args)
+        private static void SendToAll(string message)
         {
-            foreach (var behaviour in Live())
+            foreach (var behaviour in Live().Where(b => b.m_started))
             {
-                if (behaviour.m_started || message != "Update")
-                {
-                    behaviour.SendMessage(message, args);
-                }
+                behaviour.SendMessage(message);
             }
         }
 
