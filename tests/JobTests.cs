@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of DESIGN's list, played through the example's scene.
+// One test a job of the game, played through the example's scene with the README's commands.
 public class JobTests
 {
     [Fact]
@@ -17,6 +17,7 @@ public class JobTests
         var screen = play.Do();
         Assert.StartsWith("[Menu] TAP TO START | RINGS | BEST 7", screen);
         Assert.Contains("Sound off", screen);
+        Assert.False(Effects.EffectManager.Instance.IsOn(Effects.EffectType.Audio));
         Assert.Equal(4, play.Game.TotalRings);
         Assert.Equal("LEVEL 3", play.Field<Text>(play.Scene.Ui, "m_levelText").text);
         Assert.Contains("[analytics] Initialize", play.Log());
@@ -177,7 +178,11 @@ public class JobTests
         var log = play.Log();
         Assert.DoesNotContain("[sound]", log);
         Assert.DoesNotContain("[taptic]", log);
-        play.Do("click sound", "tap");
+        play.Do("click sound");
+        Assert.Contains("button not shown: sound", play.Log());
+        Assert.False(play.Game.SoundEnabled);
+        play = new Play(keepPrefs: true);
+        play.Do("click settings", "click sound", "tap");
         Assert.Contains("[sound]", play.Log());
     }
 

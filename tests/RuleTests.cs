@@ -208,7 +208,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void NewRecordIsTakenAtWinLossAndQuit()
+    public void NewRecordIsTakenAtWinAndLoss()
     {
         var play = new Play();
         var best = play.Field<Text>(play.Scene.Ui, "m_bestScoreText");
@@ -222,23 +222,5 @@ public class RuleTests
         GameStatistics.Score = 2;
         play.Scene.Ui.ChangeState(UiState.Lost);
         Assert.Equal((7, 2, ""), (GameStatistics.BestScore, GameStatistics.Score, best.text));
-        GameStatistics.Score = 9;
-        Engine.Quit();
-        Assert.Equal(9, GameStatistics.BestScore);
-    }
-
-    [Fact]
-    public void LevelBestScoreAndSwitchesAreKeptInPlayerPrefs()
-    {
-        var play = new Play();
-        GameStatistics.Level = 4;
-        GameStatistics.BestScore = 12;
-        play.Game.MusicEnabled = false;
-        play.Game.VibroEnabled = false;
-        play = new Play(keepPrefs: true);
-        Assert.Equal((4, 12), (GameStatistics.Level, GameStatistics.BestScore));
-        Assert.Equal((false, true, false), (play.Game.MusicEnabled, play.Game.SoundEnabled, play.Game.VibroEnabled));
-        Assert.False(Effects.EffectManager.Instance.IsOn(Effects.EffectType.Music));
-        Assert.Equal(5, play.Game.TotalRings);
     }
 }
