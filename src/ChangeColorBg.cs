@@ -29,6 +29,7 @@ public class ChangeColorBg : MonoBehaviour
         var from = new List<Color>(m_colorsTarget);
         m_colorsTarget = new List<Color>(to);
 
+        StopAllCoroutines();
         StartCoroutine(ChangeFromTo(from, m_colorsTarget, changeTime));
     }
 
@@ -79,7 +80,7 @@ public class ChangeColorBg : MonoBehaviour
             return;
         }
 
-        if (m_colors.Count == 0)
+        if (m_colors.Count < 2)
         {
             return;
         }

@@ -403,7 +403,7 @@ public class GameManager : MonoBehaviour
 
             TurnOnNextRing();
 
-            if (!m_createBoostOnStartOfRing)
+            if (!m_createBoostOnStartOfRing && m_currentRing < m_autoLevel.Rings.Count)
             {
                 var nextRing = m_currentRing < m_autoLevel.Rings.Count
                     ? m_currentRing
@@ -1232,7 +1232,11 @@ public class GameManager : MonoBehaviour
 
     public void ChangeLevel(string text)
     {
-        GameStatistics.Level = int.Parse(text);
+        if (!int.TryParse(text, out var level) || level < 0)
+        {
+            return;
+        }
+        GameStatistics.Level = level;
         NextLevel();
     }
 

@@ -224,10 +224,6 @@ public class RingInstance : MonoBehaviour
         m_boosterInstance.transform.localPosition += new Vector3(0.075f, -0.05f, 0);
         m_boosterInstance.transform.localPosition = new Vector3(0f, m_boosterInstance.transform.localPosition.y, m_boosterInstance.transform.localPosition.z);
 
-        m_boosterInstance.transform.localRotation = boosterPrefab.transform.localRotation;
-        m_boosterInstance.transform.localPosition += new Vector3(0.075f, -0.05f, 0);
-        m_boosterInstance.transform.localPosition = new Vector3(0f, m_boosterInstance.transform.localPosition.y, m_boosterInstance.transform.localPosition.z);
-
         // This flag is what makes TurnOnSegment light the whole ring when this group is hit.
         segment.HasBooster = true;
     }
@@ -250,6 +246,7 @@ public class RingInstance : MonoBehaviour
             m_boosterInstance.GetComponent<Effects.Configs.EffectConfigComponent>().StopEffect();
             m_boosterInstance.GetComponent<EffectPlayerUtil>().PlayEffectInPos(isHitInBooster ? 1 : 0);
             Destroy(m_boosterInstance);
+            m_boosterInstance = null;
         }
     }
 

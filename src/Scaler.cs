@@ -40,7 +40,7 @@ public class Scaler : MonoBehaviour
                 transforms[3].localScale = new Vector3(0.5f, 0.5f, 1.04f);
             }
 
-            cilinder.localScale = new Vector3(1 - counter, 1, 1 - counter);
+            cilinder.localScale = new Vector3(Mathf.Clamp01(1 - counter), 1, Mathf.Clamp01(1 - counter));
             cilinder.GetComponent<MeshRenderer>().material.color = Color.Lerp(cilinder.GetComponent<MeshRenderer>().material.color, transforms[3].GetComponent<MeshRenderer>().material.color, counter);
 
             yield return null;

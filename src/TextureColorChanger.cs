@@ -51,6 +51,7 @@ public class TextureColorChanger : MonoBehaviour
 
         var from = new List<Color>(m_colorsTarget);
         m_colorsTarget = new List<Color>(to);
+        StopAllCoroutines();
         StartCoroutine(ChangeFromTo(from, m_colorsTarget, changeTime));
     }
 

@@ -243,7 +243,7 @@ public class JobTests
         Assert.Equal(5, play.Game.TotalRings);
         play.Log();
         play.Do("level abc");
-        Assert.Contains("FormatException", play.Log());
+        Assert.DoesNotContain("Exception", play.Log());
         Assert.Equal(5, GameStatistics.Level);
     }
 
@@ -314,7 +314,8 @@ public class JobTests
         play.Do("wait 0.1");
         Assert.False(scaler.mainRings[0].gameObject.activeSelf);
         Assert.InRange(scaler.transforms[0].localScale.x, 0.8f, 0.99f);
-        play.Do("wait 1");
+        var widths = Enumerable.Range(0, 60).Select(frame => { Engine.Step(); return scaler.cilinder.localScale.x; }).ToList();
+        Assert.All(widths, width => Assert.InRange(width, 0f, 1f));
         Assert.True(scaler.mainRings[0].gameObject.activeSelf);
         Assert.False(scaler.transforms[0].gameObject.activeSelf);
         Assert.Equal(Vector3.one, scaler.transforms[0].localScale);
