@@ -22,7 +22,7 @@ public class AutoLevelSet
 
         for (int i = 0; i < GetRingsCount(); i++)
         {
-            var segCount = SegmentsCount(i);
+            var segCount = GetSegmentsCount(i);
             level.Rings.Add(new Ring());
             level.Rings[i].SegmentsCount = segCount;
             level.Rings[i].SectionsComplexity = new SectionsComplexity();
@@ -51,17 +51,16 @@ public class AutoLevelSet
         return ringsCount;
     }
 
-    private SegmentsCount SegmentsCount(int currentRing)
+    private SegmentsCount GetSegmentsCount(int currentRing)
     {
-        SegmentsCount segCount = global::SegmentsCount.Two;
+        SegmentsCount segCount = SegmentsCount.Two;
         List<SegmentsCount> list = new List<SegmentsCount>();
 
         foreach (AutoSections s in m_levelConfig.SectionCount.Sections)
         {
             if (s.StartLevel == m_currentLevel && s.StartRing == currentRing)
             {
-                segCount = s.SegmentsCount;
-                return segCount;
+                return s.SegmentsCount;
             }
 
             if (s.StartLevel < m_currentLevel)
@@ -70,8 +69,7 @@ public class AutoLevelSet
 
                 if (res == currentRing)
                 {
-                    segCount = s.SegmentsCount;
-                    return segCount;
+                    return s.SegmentsCount;
                 }
 
                 if (res < currentRing || res % 4 < currentRing % 4)
@@ -246,9 +244,7 @@ public class AutoLevelSet
 
     private int GetPercent(int min, int max, int step, int up, int startLevel)
     {
-        int percent = min;
-
-        return percent.GetCurrentValueInRange(max, step, up, m_currentLevel, startLevel);
+        return min.GetCurrentValueInRange(max, step, up, m_currentLevel, startLevel);
     }
 
     private int GetSpeed(SegmentsCount segment)
@@ -276,9 +272,7 @@ public class AutoLevelSet
         {
             if(m_levelConfig.EffectConfig[i].StartLevel <= m_currentLevel)
             {
-                AutoEffectConfig iter = new AutoEffectConfig();
-                iter = m_levelConfig.EffectConfig[i];
-                list.Add(iter);
+                list.Add(m_levelConfig.EffectConfig[i]);
             }
         }
 
@@ -287,17 +281,15 @@ public class AutoLevelSet
 
     private bool CheckForBooster(SegmentsCount segment)
     {
-        bool isBooster = false;
-
         for(int i = 0; i < m_levelConfig.Boosters.Count; i++)
         {
             if(m_levelConfig.Boosters[i].SegmentsCount == segment && m_currentLevel >= m_levelConfig.Boosters[i].StartLevel)
             {
-                return isBooster = UnityEngine.Random.Range(0, 100) <= (m_levelConfig.Boosters[i].Min.GetCurrentValueInRange(m_levelConfig.Boosters[i].Max, m_levelConfig.Boosters[i].Step, m_levelConfig.Boosters[i].UpOffstep, m_currentLevel, m_levelConfig.Boosters[i].StartLevel));
+                return UnityEngine.Random.Range(0, 100) <= (m_levelConfig.Boosters[i].Min.GetCurrentValueInRange(m_levelConfig.Boosters[i].Max, m_levelConfig.Boosters[i].Step, m_levelConfig.Boosters[i].UpOffstep, m_currentLevel, m_levelConfig.Boosters[i].StartLevel));
             }
         }
 
-        return isBooster;
+        return false;
     }
 
 }
