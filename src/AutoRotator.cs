@@ -6,7 +6,7 @@ public class AutoRotator : MonoBehaviour
 {
 
     private List<AutoEffectConfig> m_listEffects = new List<AutoEffectConfig>();
-    private List<EffectToPlay> m_list = new List<EffectToPlay>();
+    private List<EffectToPlay> m_effectsToPlay = new List<EffectToPlay>();
 
     private Coroutine m_currentCor;
 
@@ -33,14 +33,14 @@ public class AutoRotator : MonoBehaviour
         if (m_listEffects.Count > 0)
         {
             GetEffects();
-            GetRandomEffect();
+            PlayRandomEffect();
         }
     }
 
     public void StopRotation()
     {
         StopAllCoroutines();
-        m_list.Clear();
+        m_effectsToPlay.Clear();
         if (m_currentCor != null)
         {
             StopCoroutine(m_currentCor);
@@ -71,21 +71,21 @@ public class AutoRotator : MonoBehaviour
                 cur.BoostMaxSpeed = i.effectConfig.Settings[rnd].BoostMaxSpeed;
             }
             cur.effect = i.RotationEffects;
-            m_list.Add(cur);
+            m_effectsToPlay.Add(cur);
         }
     }
 
-    void GetRandomEffect()
+    void PlayRandomEffect()
     {
-        m_randomValue = GetRandomValue(m_list);
-        switch (m_list.Count)
+        m_randomValue = GetRandomValue(m_effectsToPlay);
+        switch (m_effectsToPlay.Count)
         {
             case 1:
                 if (m_randomValue == 0)
                 {
                     return;
                 }
-                GetOneEffect();
+                PlayOneEffect();
                 break;
             case 2:
                 if (m_randomValue == 0)
@@ -94,11 +94,11 @@ public class AutoRotator : MonoBehaviour
                 }
                 if (m_randomValue == 1 || m_randomValue == 2)
                 {
-                    GetOneEffect();
+                    PlayOneEffect();
                 }
                 else
                 {
-                    GetTwoEffect();
+                    PlayTwoEffects();
                 }
                 break;
             case 3:
@@ -108,11 +108,11 @@ public class AutoRotator : MonoBehaviour
                 }
                 if (m_randomValue == 1 || m_randomValue == 2 || m_randomValue == 3)
                 {
-                    GetOneEffect();
+                    PlayOneEffect();
                 }
                 else if (m_randomValue == 4 || m_randomValue == 5 || m_randomValue == 6)
                 {
-                    GetTwoEffect();
+                    PlayTwoEffects();
                 }
                 else
                 {
@@ -149,29 +149,29 @@ public class AutoRotator : MonoBehaviour
         return ret;
     }
 
-    void GetOneEffect()
+    void PlayOneEffect()
     {
-        var rnd = Random.Range(0, m_list.Count);
+        var rnd = Random.Range(0, m_effectsToPlay.Count);
         m_currentCor = StartCoroutine(PlayOneEffectCor(rnd));
     }
 
-    void GetTwoEffect()
+    void PlayTwoEffects()
     {
-        var coord = new List<int>();
-        while(coord.Count!=2)
+        var indexes = new List<int>();
+        while(indexes.Count!=2)
         {
-            var tRnd = Random.Range(0, m_list.Count);
-            if(!coord.Contains(tRnd))
+            var tRnd = Random.Range(0, m_effectsToPlay.Count);
+            if(!indexes.Contains(tRnd))
             {
-                coord.Add(tRnd);
+                indexes.Add(tRnd);
             }
         }
-        m_currentCor = StartCoroutine(PlayTwoEffectCor(coord[0], coord[1]));
+        m_currentCor = StartCoroutine(PlayTwoEffectCor(indexes[0], indexes[1]));
     }
 
     void PlayAllEffects()
     {
-        m_currentCor = StartCoroutine(PlayerAllEffects());
+        m_currentCor = StartCoroutine(PlayAllEffectsCor());
     }
 
     IEnumerator PlayOneEffectCor(int rnd)
@@ -198,7 +198,7 @@ public class AutoRotator : MonoBehaviour
         }
     }
 
-    IEnumerator PlayerAllEffects()
+    IEnumerator PlayAllEffectsCor()
     {
         while (true)
         {
@@ -209,14 +209,14 @@ public class AutoRotator : MonoBehaviour
 
     IEnumerator GetOneEffectFromList(int rnd)
     {
-        switch (m_list[rnd].effect)
+        switch (m_effectsToPlay[rnd].effect)
         {
             case RotationEffects.Boost:
-                return BoostEffect(m_list[rnd].SimpleMinMoveTime, m_list[rnd].SimpleMaxMoveTime, m_list[rnd].EffectDelay, m_list[rnd].EffectSpeed, m_list[rnd].BoostMinSpeed, m_list[rnd].BoostMaxSpeed);
+                return BoostEffect(m_effectsToPlay[rnd].SimpleMinMoveTime, m_effectsToPlay[rnd].SimpleMaxMoveTime, m_effectsToPlay[rnd].EffectDelay, m_effectsToPlay[rnd].EffectSpeed, m_effectsToPlay[rnd].BoostMinSpeed, m_effectsToPlay[rnd].BoostMaxSpeed);
             case RotationEffects.ChangeDirection:
-                return ChangeDirectionEffect(m_list[rnd].SimpleMinMoveTime, m_list[rnd].SimpleMaxMoveTime, m_list[rnd].EffectDelay, m_list[rnd].EffectSpeed);
+                return ChangeDirectionEffect(m_effectsToPlay[rnd].SimpleMinMoveTime, m_effectsToPlay[rnd].SimpleMaxMoveTime, m_effectsToPlay[rnd].EffectDelay, m_effectsToPlay[rnd].EffectSpeed);
             case RotationEffects.Delay:
-                return DelayEffect(m_list[rnd].SimpleMinMoveTime, m_list[rnd].SimpleMaxMoveTime, m_list[rnd].EffectDelay, m_list[rnd].EffectSpeed);
+                return DelayEffect(m_effectsToPlay[rnd].SimpleMinMoveTime, m_effectsToPlay[rnd].SimpleMaxMoveTime, m_effectsToPlay[rnd].EffectDelay, m_effectsToPlay[rnd].EffectSpeed);
             default:
                 return null;
         }

@@ -191,7 +191,7 @@ public class JobTests
     {
         var play = new Play(seed: 16, level: 3);
         var rotator = play.Field<AutoRotator>(play.Game, "m_autoRotator");
-        Assert.Equal(3, play.Field<System.Collections.IList>(rotator, "m_list").Count);
+        Assert.Equal(3, play.Field<System.Collections.IList>(rotator, "m_effectsToPlay").Count);
         float baseSpeed = play.Field<float>(rotator, "m_baseSpeed");
         var speeds = new System.Collections.Generic.List<float>();
         var directions = new System.Collections.Generic.HashSet<int>();
