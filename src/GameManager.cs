@@ -76,14 +76,14 @@ public class GameManager : MonoBehaviour
     private float m_allTimeDelay;
     private int m_floorCounter;
     private Coroutine m_moveCoroutine;
-    private int m_winsInRaw;
-    private int m_lostesInRaw;
+    private int m_winsInRow;
+    private int m_lossesInRow;
     [SerializeField] private GameObject m_fonEffects;
     [SerializeField] private GameObject m_bgPlane;
     [SerializeField] private MeshRenderer[] m_outlines;
     [SerializeField] private Slider m_colorSlider;
     private bool m_isRandomColor = false;
-    private int slidervalue;
+    private int m_sliderValue;
     Color[] m_currBackColors = new Color[2];
 
 
@@ -179,7 +179,7 @@ public class GameManager : MonoBehaviour
         set { m_putDownSoundConfig = value; }
     }
 
-    public Material CilinderMaterial
+    public Material CylinderMaterial
     {
         get { return m_cilinderMaterial; }
     }
@@ -334,8 +334,8 @@ public class GameManager : MonoBehaviour
     {
         if (isSaveProgress)
         {
-            m_lostesInRaw = 0;
-            m_winsInRaw = 0;
+            m_lossesInRow = 0;
+            m_winsInRow = 0;
             m_uiController.ReturnToGame();
             IsGameStart = true;
             SetPlayerToStartPosition(0f);
@@ -391,11 +391,10 @@ public class GameManager : MonoBehaviour
 
         if (m_rings[m_ringNumber].CheckForComplete())
         {
-            var effectSize = 0;
-            effectSize = CurrentRing % 4;
-            var j = m_activeTransforms[0].transforms[this.CurrentRing % 4 + 1].GetComponent<RingInstance>();
-            j.PlayCompleteRingEffect(effectSize, m_startSizes[effectSize], m_waveSizeList[effectSize], booster);
-            j.DestroyBooster(booster);
+            var effectSize = CurrentRing % 4;
+            var completedRing = m_activeTransforms[0].transforms[CurrentRing % 4 + 1].GetComponent<RingInstance>();
+            completedRing.PlayCompleteRingEffect(effectSize, m_startSizes[effectSize], m_waveSizeList[effectSize], booster);
+            completedRing.DestroyBooster(booster);
 
 
             var whiteFloorCurrentColor = CurrentFloor > 0 ? new Color(1, 1, 1, 0) : m_whiteFloorColor;
@@ -702,11 +701,11 @@ public class GameManager : MonoBehaviour
     public void Restart()
     {
 
-        if (++m_lostesInRaw >= 2)
+        if (++m_lossesInRow >= 2)
         {
             if (AdsController.Instance.IsInterstitialReady())
             {
-                m_lostesInRaw = 0;
+                m_lossesInRow = 0;
                 AdsController.Instance.ShowInterstitialAd();
             }
         }
@@ -726,11 +725,11 @@ public class GameManager : MonoBehaviour
 
     public void NextLevel()
     {
-        if (++m_winsInRaw >= 2)
+        if (++m_winsInRow >= 2)
         {
             if (AdsController.Instance.IsInterstitialReady())
             {
-                m_winsInRaw = 0;
+                m_winsInRow = 0;
                 AdsController.Instance.ShowInterstitialAd();
             }
         }
@@ -900,7 +899,7 @@ public class GameManager : MonoBehaviour
     private AnimationClip CreateFallAnim(GameObject ring, int level)
     {
         var anim = ring.GetComponent<Animation>();
-        AnimationCurve curveCol;
+        AnimationCurve curvePosition;
 
         var clip = new AnimationClip
         {
@@ -908,13 +907,13 @@ public class GameManager : MonoBehaviour
         };
 
 
-        var keysCol = new Keyframe[2];
-        keysCol[0] = new Keyframe(0f, -1 * level);
-        keysCol[1] = new Keyframe(0.7f, -15 + -1 * level);
+        var keysPosition = new Keyframe[2];
+        keysPosition[0] = new Keyframe(0f, -1 * level);
+        keysPosition[1] = new Keyframe(0.7f, -15 + -1 * level);
 
-        curveCol = new AnimationCurve(keysCol);
+        curvePosition = new AnimationCurve(keysPosition);
 
-        clip.SetCurve("", typeof(Transform), "localPosition.y", curveCol);
+        clip.SetCurve("", typeof(Transform), "localPosition.y", curvePosition);
 
         anim.AddClip(clip, clip.name);
         return clip;
@@ -998,7 +997,7 @@ public class GameManager : MonoBehaviour
     private AnimationClip CreateWaveAnim(GameObject ring, int level)
     {
         var anim = ring.GetComponent<Animation>();
-        AnimationCurve curveCol;
+        AnimationCurve curvePosition;
         AnimationCurve curveScale;
 
         var clip = new AnimationClip
@@ -1007,14 +1006,14 @@ public class GameManager : MonoBehaviour
         };
 
 
-        var keysCol = new Keyframe[3];
-        keysCol[0] = new Keyframe(0f, -1 * level);
-        keysCol[1] = new Keyframe(0.1f, -1f + -1 * level);
-        keysCol[2] = new Keyframe(0.2f, -1 * level);
+        var keysPosition = new Keyframe[3];
+        keysPosition[0] = new Keyframe(0f, -1 * level);
+        keysPosition[1] = new Keyframe(0.1f, -1f + -1 * level);
+        keysPosition[2] = new Keyframe(0.2f, -1 * level);
 
-        curveCol = new AnimationCurve(keysCol);
+        curvePosition = new AnimationCurve(keysPosition);
 
-        clip.SetCurve("", typeof(Transform), "localPosition.y", curveCol);
+        clip.SetCurve("", typeof(Transform), "localPosition.y", curvePosition);
 
         var keysScale = new Keyframe[3];
         keysScale[0] = new Keyframe(0f, 0.999f);
@@ -1034,7 +1033,7 @@ public class GameManager : MonoBehaviour
     private AnimationClip CreateUpAnim(GameObject ring, int level)
     {
         var anim = ring.GetComponent<Animation>();
-        AnimationCurve curveCol;
+        AnimationCurve curvePosition;
         AnimationCurve curveScale;
 
         var clip = new AnimationClip
@@ -1043,13 +1042,13 @@ public class GameManager : MonoBehaviour
         };
 
 
-        var keysCol = new Keyframe[2];
-        keysCol[0] = new Keyframe(0f, -1 * level);
-        keysCol[1] = new Keyframe(0.4f, 10 + -1 * level);
+        var keysPosition = new Keyframe[2];
+        keysPosition[0] = new Keyframe(0f, -1 * level);
+        keysPosition[1] = new Keyframe(0.4f, 10 + -1 * level);
 
-        curveCol = new AnimationCurve(keysCol);
+        curvePosition = new AnimationCurve(keysPosition);
 
-        clip.SetCurve("", typeof(Transform), "localPosition.y", curveCol);
+        clip.SetCurve("", typeof(Transform), "localPosition.y", curvePosition);
 
         var keysScale = new Keyframe[2];
         keysScale[0] = new Keyframe(0f, 0.999f);
@@ -1086,7 +1085,7 @@ public class GameManager : MonoBehaviour
 
     public void SetColorRings(bool withCylinder)
     {
-        var index = m_isRandomColor ? GameStatistics.Level % m_colorConfigsCount : slidervalue;
+        var index = m_isRandomColor ? GameStatistics.Level % m_colorConfigsCount : m_sliderValue;
 
         var config = Resources.Load<ColorsConfig>("Configs/Colors/ColorConfig_" + index);
 
@@ -1100,17 +1099,6 @@ public class GameManager : MonoBehaviour
         }
 
         var ringsColor = config.RingColorsList.m_ringColors[m_currentColorIndex % config.RingColorsList.m_ringColors.Count];
-
-        var ringNumberColorIndex = m_ringNumber;
-        if (ringNumberColorIndex >= 8)
-        {
-            ringNumberColorIndex = ringNumberColorIndex - 8;
-        }
-        else if (ringNumberColorIndex >= 4)
-        {
-            ringNumberColorIndex = ringNumberColorIndex - 4;
-        }
-
 
         m_playerObject.GetComponentInChildren<MeshRenderer>().material = m_ringsMaterials[m_currentColorIndex % config.RingColorsList.m_ringColors.Count];
 
@@ -1219,13 +1207,12 @@ public class GameManager : MonoBehaviour
     private void GetAutoLevel()
     {
         var autoLevel = new AutoLevelSet(GameStatistics.Level, m_autoLevelConfig);
-        this.m_autoLevel = null;
-        this.m_autoLevel = autoLevel.SetLevel();
+        m_autoLevel = autoLevel.SetLevel();
     }
 
     public void ChangeColor(float value)
     {
-        slidervalue = (int) value;
+        m_sliderValue = (int) value;
         SetColorToMaterials((int)value);
         SetColorBackgrounds(0, (int) value);
     }

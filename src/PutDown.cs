@@ -76,7 +76,7 @@ public class PutDown : MonoBehaviour {
 
     ColorsConfig colors = Resources.Load<ColorsConfig>("Configs/Colors/ColorConfig_" + GameStatistics.Level % GameManager.Instance.ColorConfigCount);
     Color colorCylinder = colors.RingColorsList.m_ringColors[(GameManager.Instance.CurrentColorIndex + 1) % colors.RingColorsList.m_ringColors.Count];
-    m_cylinder.GetComponent<MeshRenderer>().material = GameManager.Instance.CilinderMaterial;
+    m_cylinder.GetComponent<MeshRenderer>().material = GameManager.Instance.CylinderMaterial;
 
     while (m_solidRings[0].localPosition.y > -1.19f) {
 
@@ -114,7 +114,7 @@ public class PutDown : MonoBehaviour {
           }
         }
       }
-      GameManager.Instance.CilinderMaterial.color = Color.Lerp(GameManager.Instance.CilinderMaterial.color, colorCylinder, 0.15f);
+      GameManager.Instance.CylinderMaterial.color = Color.Lerp(GameManager.Instance.CylinderMaterial.color, colorCylinder, 0.15f);
       yield return null;
     }
     //apply solid material after mooving

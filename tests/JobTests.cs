@@ -227,10 +227,10 @@ public class JobTests
         Assert.Contains($"background {slider.BackGroundColors.DownColorBack} to {slider.BackGroundColors.UpColorBack}, slider on", screen);
         Assert.Equal(slider.RingColorsList.m_ringColors, play.Game.RingsMaterials.Select(m => m.color));
         play.Do("level 1");
-        Assert.Contains(play.Game.CilinderMaterial.color, slider.RingColorsList.m_ringColors);
+        Assert.Contains(play.Game.CylinderMaterial.color, slider.RingColorsList.m_ringColors);
         Assert.Contains("slider off", play.Do("randomcolor on", "level 1"));
         var level = Resources.Load<ColorsConfig>("Configs/Colors/ColorConfig_1");
-        Assert.Contains(play.Game.CilinderMaterial.color, level.RingColorsList.m_ringColors);
+        Assert.Contains(play.Game.CylinderMaterial.color, level.RingColorsList.m_ringColors);
     }
 
     [Fact]
