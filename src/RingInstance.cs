@@ -287,7 +287,7 @@ public class RingInstance : MonoBehaviour
         get {
             // An empty list gives null. Otherwise a random entry is returned, with its
             // ConfigParent set to this ring.
-            if (m_winEffectSoundConfig.Count() == 0)
+            if (m_winEffectSoundConfig.Count == 0)
                 return null;
             EffectConfig item = m_winEffectSoundConfig[UnityEngine.Random.Range(0, m_winEffectSoundConfig.Count)];
             item.ConfigParent = transform;
@@ -307,23 +307,23 @@ public class RingInstance : MonoBehaviour
     /// </summary>
     public void PlayCompleteRingEffect(int ringIndex,GameManager.EffectsSize effectDoneRingSizes,float waveScaleSize,bool booster)
     {
-        ParticlePlayerChilds ganeratedParticle = null;
+        ParticlePlayerChilds generatedParticle = null;
 
-        m_completeRingEffectConfig.ConfigParent = transform; ;
+        m_completeRingEffectConfig.ConfigParent = transform;
         m_completeRingWithBoosterEffectConfig.ConfigParent = transform;
         if (booster)
         {
-            ganeratedParticle = m_completeRingWithBoosterEffectConfig.PlayEffect() as ParticlePlayerChilds;
+            generatedParticle = m_completeRingWithBoosterEffectConfig.PlayEffect() as ParticlePlayerChilds;
         }
         else
         {
-            ganeratedParticle = m_completeRingEffectConfig.PlayEffect() as ParticlePlayerChilds;
+            generatedParticle = m_completeRingEffectConfig.PlayEffect() as ParticlePlayerChilds;
         }
 
         m_completeRingSoundEffectConfig.ConfigParent = transform;
         m_completeRingSoundEffectConfig.PlayEffectInPos();
 
-        foreach (ParticleSystem element in ganeratedParticle.Particles)
+        foreach (ParticleSystem element in generatedParticle.Particles)
         {
             // Particle modules are handles, so setting shape.scale applies directly to the system.
             ParticleSystem.ShapeModule shape = element.shape;
@@ -334,7 +334,7 @@ public class RingInstance : MonoBehaviour
         }
 
         // Only the third particle system gets the size override.
-        ParticleSystem.MainModule main = ganeratedParticle.Particles[2].main;
+        ParticleSystem.MainModule main = generatedParticle.Particles[2].main;
 
         // MinMaxCurve is a struct, so it is copied, changed and assigned back for the change to
         // take effect.

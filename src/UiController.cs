@@ -354,8 +354,8 @@ public class UiController : MonoBehaviour
         m_progressRingsList.Clear();
         m_countList.Clear();
         
-        var summ = GameManager.Instance.TotalRings;
-        var count = summ / 4;
+        var totalRings = GameManager.Instance.TotalRings;
+        var count = totalRings / 4;
         for (var i = 0; i < count; i++)
         {
             if (count != 0)
@@ -364,9 +364,9 @@ public class UiController : MonoBehaviour
             }
         }
         
-        if (summ % 4 != 0)
+        if (totalRings % 4 != 0)
         {
-            m_countList.Add(summ % 4);
+            m_countList.Add(totalRings % 4);
         }
         
         for (var i = 0; i < m_countList.Count; i++)
@@ -404,7 +404,7 @@ public class UiController : MonoBehaviour
         currRing++;
         
         var progrElement = m_progressList[index].transform.Find("Value");
-        progrElement.GetComponent<Image>().fillAmount = (float)currRing / (float)m_countList[index];
+        progrElement.GetComponent<Image>().fillAmount = (float)currRing / m_countList[index];
     }
 
     private void SetProgress()
@@ -417,8 +417,8 @@ public class UiController : MonoBehaviour
         m_progressList.Clear();
         m_countList.Clear();
         
-        var summ = GameManager.Instance.TotalRings;
-        var count = summ / 4;
+        var totalRings = GameManager.Instance.TotalRings;
+        var count = totalRings / 4;
         for (var i = 0; i < count; i++)
         {
             if (count != 0)
@@ -427,9 +427,9 @@ public class UiController : MonoBehaviour
             }
         }
         
-        if (summ % 4 != 0)
+        if (totalRings % 4 != 0)
         {
-            m_countList.Add(summ % 4);
+            m_countList.Add(totalRings % 4);
         }
         
         for (var i = 0; i < m_countList.Count; i++)
@@ -502,8 +502,7 @@ public class UiController : MonoBehaviour
 
     public void OnChangeShowingStateClick()
     {
-        var animName = string.Empty;
-        animName = m_openSettings ? "HideSettingButtons" : "ShowSettingButtons";
+        var animName = m_openSettings ? "HideSettingButtons" : "ShowSettingButtons";
         m_animation.Play(animName);
         m_openSettings = !m_openSettings;
     }
