@@ -54,9 +54,7 @@ public class ChangeColorBg : MonoBehaviour
             {
                 var fromIndex = Mathf.Clamp(i, 0, from.Count - 1);
                 var toIndex = Mathf.Clamp(i, 0, to.Count - 1);
-                Color from_col = from[fromIndex];
-                Color to_col = to[toIndex];
-                Color color = Color.Lerp(from_col, to_col, k);
+                Color color = Color.Lerp(from[fromIndex], to[toIndex], k);
                 targets[toIndex] = color;
             }
             ApplyColors(targets);

@@ -22,9 +22,8 @@ public static class EffectApplier
 
     public static void ChangeStartColor(ParticleSystem.MainModule main, Color to)
     {
-        ParticleSystem.MinMaxGradient tmp = main.startColor;
-        var tempColor = new Vector4(to.r, to.g, to.b, tmp.color.a);
-        tmp.color = tempColor;
-        main.startColor = tmp;
+        ParticleSystem.MinMaxGradient gradient = main.startColor;
+        gradient.color = new Vector4(to.r, to.g, to.b, gradient.color.a);
+        main.startColor = gradient;
     }
 }

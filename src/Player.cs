@@ -29,8 +29,7 @@ public class Player : MonoBehaviour {
             m_moveCoroutine = null;
         }
         RaycastHit hit;
-        bool isCollided = false;
-        isCollided = Physics.SphereCast(transform.position, 0.1f, transform.forward, out hit);
+        bool isCollided = Physics.SphereCast(transform.position, 0.1f, transform.forward, out hit);
         if (!isCollided) {
             return false;
         }
