@@ -19,7 +19,7 @@ public class Rotator : MonoBehaviour
 	private System.Collections.IEnumerator m_effectCoroutine;
 
 	private bool m_boost;
-	private bool m_changeDiretion;
+	private bool m_changeDirection;
 	private bool m_delay;
 
 	private float m_speed;
@@ -60,7 +60,7 @@ public class Rotator : MonoBehaviour
 	{
 		// Picks uniformly among the enabled effects; Random.Range with ints excludes the upper
 		// bound, so (0, 3) gives 0, 1 or 2.
-		if (m_boost && m_delay && m_changeDiretion)
+		if (m_boost && m_delay && m_changeDirection)
 		{
 			switch (UnityEngine.Random.Range(0, 3))
 			{
@@ -85,11 +85,11 @@ public class Rotator : MonoBehaviour
 		{
 			m_effectCoroutine = UnityEngine.Random.Range(0, 2) == 0 ? BoostEffect() : DelayEffect();
 		}
-		else if (m_boost && m_changeDiretion)
+		else if (m_boost && m_changeDirection)
 		{
 			m_effectCoroutine = UnityEngine.Random.Range(0, 2) == 0 ? BoostEffect() : ChangeDirection();
 		}
-		else if (m_delay && m_changeDiretion)
+		else if (m_delay && m_changeDirection)
 		{
 			m_effectCoroutine = UnityEngine.Random.Range(0, 2) == 0 ? DelayEffect() : ChangeDirection();
 		}
@@ -104,7 +104,7 @@ public class Rotator : MonoBehaviour
 		else
 		{
 			// Reached only when change-direction is the sole enabled effect, since
-			// EffectCorountine starts only if at least one flag is set.
+			// EffectCoroutine starts only if at least one flag is set.
 			m_effectCoroutine = ChangeDirection();
 		}
 		return m_effectCoroutine;
@@ -239,7 +239,7 @@ public class Rotator : MonoBehaviour
 		m_rotationSetting = rotationSetting;
 
 		m_boost = m_rotationSetting.IsBoost;
-		m_changeDiretion = m_rotationSetting.IsChangeDirection;
+		m_changeDirection = m_rotationSetting.IsChangeDirection;
 		m_delay = m_rotationSetting.isDelayInMove;
 
 		m_speed = m_rotationSetting.Speed;
@@ -265,9 +265,9 @@ public class Rotator : MonoBehaviour
 
 		m_isRotate = true;
 
-		if (m_boost || m_changeDiretion || m_delay)
+		if (m_boost || m_changeDirection || m_delay)
 		{
-			StartCoroutine(EffectCorountine());
+			StartCoroutine(EffectCoroutine());
 		}
 	}
 
@@ -276,7 +276,7 @@ public class Rotator : MonoBehaviour
 
 	}
 
-	private System.Collections.IEnumerator EffectCorountine()
+	private System.Collections.IEnumerator EffectCoroutine()
 	{
 		while (true)
 		{
