@@ -558,7 +558,7 @@ public class GameManager : MonoBehaviour
         m_activeTransforms = new List<ActiveTransform>();
         m_activeTransforms.Add(new ActiveTransform());
         m_activeTransforms[0].transforms = new List<Transform>();
-        m_putDown.CleaneRings();
+        m_putDown.CleanRings();
 
         m_floorCounter = 0;
         m_rings[m_ringNumber].DestroyBooster(false);

@@ -16,7 +16,7 @@ public class PutDown : MonoBehaviour {
 
     public void SetCylinderSize(int scaleFactor) {
     m_cylinder.localScale = new Vector3(1, 1 + 0.84f * scaleFactor, 1);
-    m_cylinder.localPosition = new Vector3(0, 0 - 1 * scaleFactor, 0);
+    m_cylinder.localPosition = new Vector3(0, -scaleFactor, 0);
   }
 
   public void TurnOffSegment(int index) {
@@ -131,7 +131,7 @@ public class PutDown : MonoBehaviour {
     m_outline.gameObject.SetActive(true);
   }
 
-  public void CleaneRings() {
+  public void CleanRings() {
     for (int i = 0; i < SolidRingsTemp.Length; i++) {
       SolidRingsTemp[i].gameObject.SetActive(false);
     }
