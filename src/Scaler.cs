@@ -56,7 +56,7 @@ public class Scaler : MonoBehaviour
             transforms[ii].localScale = Vector3.one;
             transforms[ii].gameObject.SetActive(false);
         }
-        cilinder.localScale = new Vector3(1, 1, 1);
+        cilinder.localScale = Vector3.one;
         outline.gameObject.SetActive(false);
     }
 
@@ -65,7 +65,7 @@ public class Scaler : MonoBehaviour
         // Starts at index 1, leaving the first child's scale unchanged.
         for (int a = 1; a < transform.childCount; a++)
         {
-            transform.GetChild(a).transform.localScale = Vector3.one;
+            transform.GetChild(a).localScale = Vector3.one;
         }
     }
 }
